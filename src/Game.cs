@@ -376,7 +376,7 @@ public class Game : Singleton<Game>
 	{
 		if (LoadedLevel ()) {
 			inputDisabled = true;
-			Singleton <PopupManager>.Instance.ShowPopupTwoButtons ("Restart Level?", "Yes", LoadGameLevel, "No");
+			Singleton <PopupManager>.Instance.ShowPopupTwoButtons ("Restart Level?", "Yes", LoadGameLevel, "No", EnableInput);
 		}
 
 	}

@@ -1,0 +1,10 @@
+public enum Achievement
+{
+    ClearFloorIn1,
+    WinTutorialMatch,
+    FinishLightWorldTutorials,
+    FinishDarkWorldTutorials,
+    ClearFloorWith1Left,
+    WinWith1Left,
+    KillXSingleTurn
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using Gamelogic.Grids;
+
+public class Archer : Enemy {
+
+	public override List<RectPoint> GetEnemyAttacks() {
+		return Line(RectPoint.MainDirections, 3, true);
+	}
+
+	// Shoots before any enemy moves.
+	public void FireArrow() {
+		KillFirstPlayerUnit();
+	}
+
+	public override void AutoMove() {
+		MoveRandomly();
+	}
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// A prisoner: a block on the enemy side that, hit by a hero, joins the party.
+/// </summary>
+public class Barracks : Box {
+
+	// It becomes a new, exhausted player unit on its cell; this is not an enemy kill.
+	public override void Kill() {
+		Remove();
+		Board.Instance.SpawnActor(Game.Instance.AddNewPlayerUnit(), cell).Exhaust();
+	}
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using System.Linq;
+using Gamelogic.Grids;
+
+public class Beholder : Enemy {
+
+	public override List<RectPoint> GetMoves() {
+		return new List<RectPoint>();
+	}
+
+	public override List<RectPoint> GetEnemyAttacks() {
+		return Line(RectPoint.MainDirections, 8, true);
+	}
+
+	// Before any enemy moves, kills the first unit of either side in each direction.
+	public void FireBeam() {
+		foreach(var victim in GetEnemyAttacks().Where(HoldsUnit).Select(p => grid[p].actor).ToList()) {
+			victim.Kill();
+		}
+	}
+}

@@ -1,0 +1,2 @@
+public class Orc : Enemy {
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CellTerrain : MonoBehaviour {
+
+	public StoneShiftCell cell;
+}

@@ -1,0 +1,8 @@
+public enum GameMode
+{
+    Ranked,
+    Practice,
+    Level,
+    Endless,
+    Placement
+}

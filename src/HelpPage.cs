@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HelpPage : Singleton<HelpPage>
+{
+    public GameObject currentHelpObject;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class HeroObject : MonoBehaviour
+{
+    public tk2dUIToggleControl toggleControl;
+    public ActorType type;
+}

@@ -1,0 +1,6 @@
+public enum MenuToOpen
+{
+    Main,
+    Level,
+    Bonus
+}

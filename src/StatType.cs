@@ -1,0 +1,6 @@
+public enum StatType
+{
+    FloorCleared,
+    TurnDone,
+    EnemyKilled
+}
