@@ -171,7 +171,7 @@ public static class Host
     private static string Label(tk2dUIItem button)
     {
         var text = button.GetComponentInChildren<tk2dTextMesh>();
-        return text != null && text.text.Length > 0 ? text.text : button.name;
+        return text != null && !string.IsNullOrEmpty(text.text) ? text.text : button.name;
     }
 
     /// <summary>
@@ -219,7 +219,7 @@ public static class Host
             {
                 screen.AppendFormat(CultureInfo.InvariantCulture, "{0}: {1:0.00}\n", go.name, slider.Value);
             }
-            else if (text != null && text.text.Length > 0 && (go.transform.parent == null || go.transform.parent.GetComponent<tk2dUIItem>() == null || text != go.transform.parent.GetComponentInChildren<tk2dTextMesh>()))
+            else if (text != null && !string.IsNullOrEmpty(text.text) && (go.transform.parent == null || go.transform.parent.GetComponent<tk2dUIItem>() == null || text != go.transform.parent.GetComponentInChildren<tk2dTextMesh>()))
             {
                 screen.Append(text.text).Append('\n');
             }

@@ -157,6 +157,7 @@ public static class Scenes
         game.scoreTextMesh = Text("Score", t);
         game.turnsTextMesh = Text("Turns", t);
         game.goalObject = Text("Goal", t, "Defeat every enemy captain (*) before the turns run out.").gameObject;
+        game.goalObject.SetActive(false);
         game.scrollObject = Node("Scroll", t);
         game.scrollText = Text("ScrollText", game.scrollObject.transform);
         game.retryText = Text("Retry", t, "Press R to restart the level.");
