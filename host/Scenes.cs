@@ -168,7 +168,7 @@ public static class Scenes
         game.resetButton = Button("Menu", t);
         Button("Divider", t, game.gameObject, "HandleDividerButton");
         Button("Controls", t, game.gameObject, "ControlsButtonClicked");
-        game.dividerObject = Node("DividerLine", t);
+        game.dividerObject = Text("DividerLine", t, "----------------").gameObject;
         game.androidHud = Node("AndroidHud", t);
         game.androidObjects = new GameObject[0];
         game.versionText = Text("Version", t);

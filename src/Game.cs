@@ -296,13 +296,13 @@ public class Game : Singleton<Game>
 	{
 		if (TimedMode () && !isEnemyTurn) {
 			secondsRemaining--;
-			UpdateScoreText ();
 
 			// Clamping keeps the timer display from showing a negative value before the game-over
 			// fires.
 			if (secondsRemaining < 0) {
 				secondsRemaining = 0;
 			}
+			UpdateScoreText ();
 
 			if (secondsRemaining <= 0) {
 				GameOver ("You failed to clear out the ruffians before reinforcements arrived. Retreat!", false);
