@@ -88,7 +88,7 @@ public static class Host
                     return "error: unknown command " + words[0];
             }
         }
-        catch (FormatException)
+        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
         {
             return "error: bad arguments: " + line.Trim();
         }
