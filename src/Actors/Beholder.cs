@@ -12,6 +12,10 @@ public class Beholder : Enemy {
 		return Line(RectPoint.MainDirections, 8, true);
 	}
 
+	// It acts only through its beam, which fires before any enemy moves.
+	public override void AutoMove() {
+	}
+
 	// Before any enemy moves, kills the first unit of either side in each direction.
 	public void FireBeam() {
 		foreach(var victim in GetEnemyAttacks().Where(HoldsUnit).Select(p => grid[p].actor).ToList()) {
