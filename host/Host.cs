@@ -154,17 +154,26 @@ public static class Host
         return Engine.SceneObjects.Where(g => g.activeInHierarchy).ToArray();
     }
 
+    private static Popup CurrentPopup => PopupManager.Instance != null ? PopupManager.Instance.mCurrentPopup : null;
+
     private static bool InPopup(GameObject go)
     {
-        var popup = PopupManager.Instance != null ? PopupManager.Instance.mCurrentPopup : null;
-        for (var t = go.transform; t != null; t = t.parent)
+        var popup = CurrentPopup;
+        for (var t = go.transform; popup != null && t != null; t = t.parent)
         {
-            if (popup != null && t == popup.transform)
+            if (t == popup.transform)
             {
                 return true;
             }
         }
         return false;
+    }
+
+    // The text a button shows as its label (see Label), printed with the button rather than alone.
+    private static bool IsLabel(tk2dTextMesh text)
+    {
+        var parent = text.transform.parent;
+        return parent != null && parent.GetComponent<tk2dUIItem>() != null && parent.GetComponentInChildren<tk2dTextMesh>() == text;
     }
 
     // A button's label is its first text, or else its name.
@@ -219,12 +228,12 @@ public static class Host
             {
                 screen.AppendFormat(CultureInfo.InvariantCulture, "{0}: {1:0.00}\n", go.name, slider.Value);
             }
-            else if (text != null && !string.IsNullOrEmpty(text.text) && (go.transform.parent == null || go.transform.parent.GetComponent<tk2dUIItem>() == null || text != go.transform.parent.GetComponentInChildren<tk2dTextMesh>()))
+            else if (text != null && !string.IsNullOrEmpty(text.text) && !IsLabel(text))
             {
                 screen.Append(text.text).Append('\n');
             }
         }
-        var popup = PopupManager.Instance != null ? PopupManager.Instance.mCurrentPopup : null;
+        var popup = CurrentPopup;
         if (popup != null)
         {
             screen.Append("-- popup --\n").Append(popup.text.text).Append('\n');

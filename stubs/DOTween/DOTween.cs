@@ -111,8 +111,12 @@ namespace DG.Tweening
             }
         }
 
-        internal static int Goto(object target, float t) =>
-            tweens.Where(x => x.target == target).ToList().Count(x => { x.Goto(t); return true; });
+        internal static int Goto(object target, float t)
+        {
+            var targeted = tweens.Where(x => x.target == target).ToList();
+            targeted.ForEach(x => x.Goto(t));
+            return targeted.Count;
+        }
 
         // The hidden behaviour that advances the tweens; scene loads destroy it and kill the tweens.
         class Runner : MonoBehaviour
