@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 /// <summary>
@@ -63,9 +64,16 @@ public static class GenerationValues {
 		PrintParams();
 	}
 
+	/// <summary>
+	/// The enemy types that appear at this rank in the current world.
+	/// </summary>
+	public static List<ActorType> EnemyTypesAtRank() {
+		return Enumerable.Range(FIRST_ENEMY_ACTOR_TYPE, LAST_ENEMY_ACTOR_TYPE - FIRST_ENEMY_ACTOR_TYPE + 1)
+			.Select(i => (ActorType)i).Where(t => NumOfType(t) > 0).ToList();
+	}
+
 	public static void PrintParams() {
-		var counts = Enumerable.Range(FIRST_ENEMY_ACTOR_TYPE, LAST_ENEMY_ACTOR_TYPE - FIRST_ENEMY_ACTOR_TYPE + 1)
-			.Select(i => (ActorType)i).Where(t => NumOfType(t) > 0).Select(t => t + " " + NumOfType(t));
+		var counts = EnemyTypesAtRank().Select(t => t + " " + NumOfType(t));
 		Debug.Log("Rank {0}: {1}; captains {2}, spawners {3}", Rank, string.Join(", ", counts), NumCaptains(), NumMonsterSpawners());
 	}
 }
