@@ -123,6 +123,10 @@ public class UnitTests : Play
         Lay("0", "", "", "_p1_1h_p", "__g", "_____op", "_a");
         Assert.Contains("4 . . 1 . . h . . ", Do("click 1 4", "click 1 4", "click 6 2", "click 6 2", "click 7 4", "click 7 4"));
         Is<Paladin>(6, 2);
+        // The upper beam kills the lower Beholder and the archer, and neither fires at the warrior.
+        Lay("0", "", "___h__a", "", "___h__w");
+        Do("click 6 3", "click 6 3");
+        Is<Warrior>(6, 3);
     }
 
     [Fact]
@@ -171,6 +175,10 @@ public class UnitTests : Play
         Assert.False(At(2, 6).isEnemy);
         Assert.True(At(2, 6).exhausted);
         Assert.Equal(1, Game.unitsKilledThisTurn);
+        // Shielded by the boxed-in dwarf after one enemy turn, a prisoner survives the cleave.
+        Lay("0__0d1", "____1", "___w");
+        Do("click 3 5", "click 3 5", "click 3 5", "click 3 6", "click 3 7");
+        Is<Barracks>(3, 7);
     }
 
     [Fact]

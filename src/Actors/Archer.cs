@@ -7,9 +7,11 @@ public class Archer : Enemy {
 		return Line(RectPoint.MainDirections, 3, true);
 	}
 
-	// Shoots before any enemy moves.
+	// Shoots before any enemy moves, unless a beam killed it first.
 	public void FireArrow() {
-		KillFirstPlayerUnit();
+		if(!dying) {
+			KillFirstPlayerUnit();
+		}
 	}
 
 	public override void AutoMove() {

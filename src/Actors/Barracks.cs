@@ -3,8 +3,11 @@
 /// </summary>
 public class Barracks : Box {
 
-	// It becomes a new, exhausted player unit on its cell; this is not an enemy kill.
+	// Unless shielded, it becomes a new, exhausted player unit on its cell; this is not an enemy kill.
 	public override void Kill() {
+		if(shielded) {
+			return;
+		}
 		Remove();
 		Board.Instance.SpawnActor(Game.Instance.AddNewPlayerUnit(), cell).Exhaust();
 	}

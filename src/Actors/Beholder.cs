@@ -16,8 +16,12 @@ public class Beholder : Enemy {
 	public override void AutoMove() {
 	}
 
-	// Before any enemy moves, kills the first unit of either side in each direction.
+	// Before any enemy moves, kills the first unit of either side in each direction; a Beholder
+	// killed by an earlier beam fires nothing.
 	public void FireBeam() {
+		if(dying) {
+			return;
+		}
 		foreach(var victim in GetEnemyAttacks().Where(HoldsUnit).Select(p => grid[p].actor).ToList()) {
 			victim.Kill();
 		}
