@@ -84,7 +84,8 @@ public static class Scenes
         challenge.rankText = Text("Rank", practice);
         challenge.nextRank = Button("NextRank", practice);
         challenge.darkWorldToggle = Button<tk2dUIToggleControl>("DarkWorldToggle", practice);
-        challenge.heroObjects = Enum.GetValues(typeof(ActorType)).Cast<ActorType>().Take(10).Select(type =>
+        // The five dark heroes come with the Dark World purchase.
+        challenge.heroObjects = Enum.GetValues(typeof(ActorType)).Cast<ActorType>().Take(MainMenu.DarkWorldPurchased() ? 10 : 5).Select(type =>
         {
             var toggle = Button<tk2dUIToggleControl>(type.ToString(), practice, challenge.gameObject);
             toggle.SendMessageOnToggleMethodName = "HeroToggled";

@@ -128,7 +128,8 @@ public class MenuTests : Play
         Run("press Challenge|press 1" + Win1 + "|press Next!");
         Assert.Equal(2, Game.overrideLevel);
         Assert.Contains("Restart Level?", Do("key R"));
-        Assert.Contains("Co", Do("press No", "click 3 1"));
+        Do("press No", "click 3 1");
+        Assert.NotNull(Game.selectedCell);
         Assert.Contains("[Retry!]", Lose());
         string s = Do("press Retry!");
         Assert.Contains(Levels.dict[2].levelText, s);
@@ -153,10 +154,13 @@ public class MenuTests : Play
     public void PlacementMatchesStartFromTheChallengeScreen()
     {
         SaveManager.SetBool("levelComplete1", true);
-        Started(Do("press Challenge", "press LightPlacement"), GameMode.Placement, false);
+        // Unpaid, the practice area offers the five light heroes alone; bought, all ten.
+        Assert.DoesNotContain("[Barbarian", Do("press Challenge"));
+        Started(Do("press LightPlacement"), GameMode.Placement, false);
         Assert.Equal(1, RankManager.Instance.currentRank);
         Store.MarkPurchasedByTest("darkworld");
-        Started(Run("press OK|press Menu|press Yes|press Challenge|press DarkPlacement"), GameMode.Placement, true);
+        Assert.Contains("[Reaper", Run("press OK|press Menu|press Yes|press Challenge"));
+        Started(Do("press DarkPlacement"), GameMode.Placement, true);
     }
 
     [Fact]
