@@ -44,53 +44,59 @@ public static class Host
     {
         var words = line.Trim().Split(' ', 2);
         string rest = words.Length > 1 ? words[1].Trim() : "";
-        try
+        string badArguments = "error: bad arguments: " + line.Trim();
+        switch (words[0])
         {
-            switch (words[0])
-            {
-                case "click":
-                case "right":
-                    var point = rest.Split(' ').Select(int.Parse).ToArray();
-                    if (Board.Instance == null)
-                    {
-                        return "error: there is no board in this scene";
-                    }
-                    Click(words[0] == "click" ? 0 : 1, point[0], point[1]);
-                    break;
-                case "press":
-                    var button = FindButton(rest);
-                    if (button == null)
-                    {
-                        return "error: no visible button " + rest;
-                    }
-                    button.SimulateClick();
-                    Engine.Frame(FrameSeconds);
-                    break;
-                case "slide":
-                    int space = rest.LastIndexOf(' ');
-                    var slider = Visible().Select(g => g.GetComponent<tk2dUIScrollbar>()).FirstOrDefault(s => s != null && s.name == rest.Substring(0, Math.Max(0, space)));
-                    if (slider == null)
-                    {
-                        return "error: no visible slider " + rest;
-                    }
-                    slider.Value = float.Parse(rest.Substring(space + 1), CultureInfo.InvariantCulture);
-                    break;
-                case "key":
-                    if (!Key(rest))
-                    {
-                        return "error: unknown key " + rest;
-                    }
-                    break;
-                case "wait":
-                    Run(float.Parse(rest, CultureInfo.InvariantCulture));
-                    break;
-                default:
-                    return "error: unknown command " + words[0];
-            }
-        }
-        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
-        {
-            return "error: bad arguments: " + line.Trim();
+            case "click":
+            case "right":
+                var point = rest.Split(' ');
+                if (point.Length < 2 || !int.TryParse(point[0], out int x) || !int.TryParse(point[1], out int y))
+                {
+                    return badArguments;
+                }
+                if (Board.Instance == null)
+                {
+                    return "error: there is no board in this scene";
+                }
+                Click(words[0] == "click" ? 0 : 1, x, y);
+                break;
+            case "press":
+                var button = FindButton(rest);
+                if (button == null)
+                {
+                    return "error: no visible button " + rest;
+                }
+                button.SimulateClick();
+                Engine.Frame(FrameSeconds);
+                break;
+            case "slide":
+                int space = rest.LastIndexOf(' ');
+                var slider = Visible().Select(g => g.GetComponent<tk2dUIScrollbar>()).FirstOrDefault(s => s != null && s.name == rest.Substring(0, Math.Max(0, space)));
+                if (slider == null)
+                {
+                    return "error: no visible slider " + rest;
+                }
+                if (!float.TryParse(rest.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+                {
+                    return badArguments;
+                }
+                slider.Value = value;
+                break;
+            case "key":
+                if (!Key(rest))
+                {
+                    return "error: unknown key " + rest;
+                }
+                break;
+            case "wait":
+                if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
+                {
+                    return badArguments;
+                }
+                Run(seconds);
+                break;
+            default:
+                return "error: unknown command " + words[0];
         }
         Settle();
         return Render();

@@ -8,6 +8,7 @@ public class HostTests : Play
         Assert.Equal("error: unknown command dance", Do("dance"));
         Assert.Equal("error: no visible button Go", Do("press Go"));
         Assert.Equal("error: there is no board in this scene", Do("click 1 1"));
+        Assert.Equal("error: bad arguments: click 1", Do("click 1"));
         Assert.Contains("[Back]", Do("press Challenge"));
     }
 
