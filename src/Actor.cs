@@ -39,9 +39,6 @@ public class Actor : MonoBehaviour {
 	public void SetCaptain(bool announce) {
 		isCaptain = true;
 		UpdateColor();
-		if(announce) {
-			SoundManager.Instance.PlaySound("captain");
-		}
 	}
 
 	public void UpdateColor() {

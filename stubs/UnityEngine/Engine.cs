@@ -258,7 +258,7 @@ namespace UnityEngine
                 {
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!field.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(field.FieldType))
+                        if (!field.IsDefined(typeof(NonSerializedAttribute)) && !typeof(Delegate).IsAssignableFrom(field.FieldType))
                         {
                             field.SetValue(pair.Value, Remap(field.GetValue(pair.Key), map));
                         }

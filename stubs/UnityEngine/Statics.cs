@@ -154,8 +154,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool isPlaying;
 
-        public void Play() => isPlaying = true;
+        public void Play() { }
     }
 }
