@@ -45,10 +45,17 @@ public static class Host
         var words = line.Trim().Split(' ', 2);
         string rest = words.Length > 1 ? words[1].Trim() : "";
         string badArguments = "error: bad arguments: " + line.Trim();
+        if (Input.GetMouseButton(1))
+        {
+            // A hold ends with the next command: the right button comes up where it was held.
+            Input.SetMouse(1, false, true);
+            Engine.Frame(FrameSeconds);
+        }
         switch (words[0])
         {
             case "click":
             case "right":
+            case "hold":
                 var point = rest.Split(' ');
                 if (point.Length < 2 || !int.TryParse(point[0], out int x) || !int.TryParse(point[1], out int y))
                 {
@@ -58,7 +65,7 @@ public static class Host
                 {
                     return "error: there is no board in this scene";
                 }
-                Click(words[0] == "click" ? 0 : 1, x, y);
+                Click(words[0] == "click" ? 0 : 1, x, y, words[0] != "hold");
                 break;
             case "press":
                 var button = FindButton(rest);
@@ -102,13 +109,16 @@ public static class Host
         return Render();
     }
 
-    public static void Click(int button, int x, int y)
+    public static void Click(int button, int x, int y, bool release = true)
     {
         Input.mousePosition = Board.Instance.transform.position + Board.Instance.map[new RectPoint(x, y)];
         Input.SetMouse(button, true, false);
         Engine.Frame(FrameSeconds);
-        Input.SetMouse(button, false, true);
-        Engine.Frame(FrameSeconds);
+        if (release)
+        {
+            Input.SetMouse(button, false, true);
+            Engine.Frame(FrameSeconds);
+        }
     }
 
     private static bool Key(string name)

@@ -174,7 +174,7 @@ public static class Scenes
         game.androidObjects = new GameObject[0];
         game.versionText = Text("Version", t);
         game.helpObject = Text("HelpPage", t, "Help: tap a hero (upper case) to see its moves (o), tap a move, then a target (x). "
-            + "Tap the hero again to end its action, or undo. Press on an enemy to see where it strikes (!).").gameObject;
+            + "Tap the hero again to end its action, or undo. Hold the right button on an enemy to see where it strikes (!).").gameObject;
         game.helpObject.SetActive(false);
         Node("HelpPage", null).AddComponent<HelpPage>().currentHelpObject = game.helpObject;
     }

@@ -484,7 +484,7 @@ public class Board : Singleton<Board> {
 			RightClick();
 		}
 
-		if(Input.GetMouseButton(0)) {
+		if(Input.GetMouseButton(1)) {
 			RightClickHold();
 		}
 

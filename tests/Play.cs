@@ -15,6 +15,7 @@ public abstract class Play
         PlayerPrefs.DeleteAll();
         UnityEngine.Random.InitState(7);
         Time.timeScale = 1f;
+        Input.SetMouse(1, false, false);
         Game.gameMode = GameMode.Ranked;
         Game.darkWorld = false;
         Game.timed = false;

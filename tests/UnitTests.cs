@@ -20,13 +20,11 @@ public class UnitTests : Play
         Assert.IsType<T>(At(x, y));
     }
 
-    // The pointer over a cell for one frame, the button held or not.
-    private static string Hover(int x, int y, bool held = false)
+    // The pointer over a cell for one frame, no button held.
+    private static string Hover(int x, int y)
     {
         Input.mousePosition = Board.transform.position + Board.map[new RectPoint(x, y)];
-        Input.SetMouse(0, held, false);
         Engine.Frame(Host.FrameSeconds);
-        Input.SetMouse(0, false, false);
         return Host.Render();
     }
 
@@ -182,17 +180,21 @@ public class UnitTests : Play
     }
 
     [Fact]
-    public void PressingAnEnemyShowsItsThreatCells()
+    public void HoldingTheRightButtonOnAnEnemyShowsItsThreatCells()
     {
         Lay("0", "", "__o");
-        Assert.Contains("6 . . .!. . . . . \n5 . .!o .!. . . . \n4 . . .!. ", Hover(2, 5, true));
+        Do("click 2 5");
+        Assert.Empty(Board.icons);
+        Assert.Contains("6 . . .!. . . . . \n5 . .!o .!. . . . \n4 . . .!. ", Do("hold 2 5"));
+        Do("wait 0");
+        Assert.Empty(Board.icons);
     }
 
     [Fact]
-    public void WithAWizardInThePartyAPressedCellShowsItsMirrorCell()
+    public void WithAWizardInThePartyAHeldCellShowsItsMirrorCell()
     {
         Lay("0______z");
-        string screen = Hover(1, 2, true);
+        string screen = Do("hold 1 2");
         Assert.Contains("5 . . . . . . .!. ", screen);
         Assert.Contains("2 . .!. ", screen);
     }
