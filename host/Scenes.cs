@@ -78,7 +78,7 @@ public static class Scenes
         challenge.backButton = Button("Back", t);
         challenge.buttonsContainer = Node("Levels", t).transform;
         challenge.hideContainer = Node("Unlocked", t).transform;
-        challenge.practiceContainer = Node("Practice", challenge.hideContainer);
+        challenge.practiceContainer = Node("Practice", t);
         var practice = challenge.practiceContainer.transform;
         challenge.prevRank = Button("PrevRank", practice);
         challenge.rankText = Text("Rank", practice);
@@ -95,7 +95,7 @@ public static class Scenes
             return hero;
         }).ToArray();
         challenge.goButton = Button("Go", practice);
-        challenge.placementMatchContainer = Node("Placement", challenge.hideContainer);
+        challenge.placementMatchContainer = Node("Placement", t);
         Button("LightPlacement", challenge.placementMatchContainer.transform, challenge.gameObject, "HandleLightWorldPlacementMatch");
         Button("DarkPlacement", challenge.placementMatchContainer.transform, challenge.gameObject, "HandleDarkWorldPlacementMatch");
 

@@ -294,7 +294,8 @@ public class Game : Singleton<Game>
 
 	private void Tick ()
 	{
-		if (TimedMode () && !isEnemyTurn) {
+		// GameOver sets currentLevel to 0, so the clock stops once the run is over.
+		if (TimedMode () && !isEnemyTurn && currentLevel > 0) {
 			secondsRemaining--;
 
 			// Clamping keeps the timer display from showing a negative value before the game-over
@@ -646,6 +647,7 @@ public class Game : Singleton<Game>
 		UpdateInventory ();
 		if (EndlessMode ()) {
 			CreatePlayerUnitShuffler ();
+			playerUnitShuffler.Shuffle ();
 			int amount = playerUnitInventory.Count;
 			playerUnitInventory.Clear ();
 			// Endless mode takes one extra move per floor, then caps at 10. For example, 14 moves
@@ -831,7 +833,7 @@ public class Game : Singleton<Game>
 		enemyTurn = DOTween.Sequence ();
 		// Archers and Beholders fire before any enemy moves, because their callbacks are appended
 		// to the sequence ahead of the move callbacks.
-		preMoveActors = Singleton <Board>.Instance.units.FindAll (x => x.isEnemy && (x is Archer || x is Beholder)).ToList ();
+		preMoveActors = Singleton <Board>.Instance.units.FindAll (x => x.isEnemy && !x.firstTurn && (x is Archer || x is Beholder)).ToList ();
 		foreach (Actor actor in preMoveActors) {
 			PreMoveAction (actor);
 		}
@@ -841,7 +843,7 @@ public class Game : Singleton<Game>
 		// Each queued callback below starts the control point at the head of this list and removes
 		// it. The list is consumed in the order the callbacks run, so it must be filled in the
 		// same order the terrain is walked.
-		cellTerrainToCheck.AddRange (Singleton <Board>.Instance.terrain);
+		cellTerrainToCheck.AddRange (Singleton <Board>.Instance.terrain.FindAll (x => x is ControlPoint));
 		foreach (CellTerrain cell in Singleton <Board>.Instance.terrain) {
 			if (cell is ControlPoint) {
 				enemyTurn.AppendCallback (() => {
@@ -851,7 +853,7 @@ public class Game : Singleton<Game>
 				enemyTurn.AppendInterval (0.3f);
 			}
 		}
-		enemiesToMove = Singleton <Board>.Instance.units.FindAll (x => x.isEnemy).ToList ();
+		enemiesToMove = Singleton <Board>.Instance.units.FindAll (x => x.isEnemy && !x.firstTurn).ToList ();
 		// This sorts by descending ActorType value, so higher types act first. For example, types
 		// 5, 2 and 7 move in the order 7, 5, 2.
 		enemiesToMove.Sort ((x, y) => { return (int)y.type - (int)x.type; });

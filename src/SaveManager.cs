@@ -133,12 +133,16 @@ public static class SaveManager
     private static void LoadGame()
     {
         Directory.CreateDirectory(SaveManager.GetSavesPath());
+        if (!System.IO.File.Exists(SaveManager.GetIntsPath(0)) && !System.IO.File.Exists(SaveManager.GetIntsPath(1)))
+        {
+            return; //First launch: nothing saved yet, nothing to restore
+        }
         //Read the normal file, then write it to the backup file so the backup stays valid
         if (System.IO.File.Exists(SaveManager.GetIntsPath(0)) && System.IO.File.Exists(SaveManager.GetStringsPath(0)) && SaveManager.ReadFile(0))
         {
             // Keeps the backup in step with the normal file after every successful read.
             SaveManager.WriteFile(1);
-        } else if (SaveManager.ReadFile(1))
+        } else if (System.IO.File.Exists(SaveManager.GetIntsPath(1)) && System.IO.File.Exists(SaveManager.GetStringsPath(1)) && SaveManager.ReadFile(1))
         {
             //Backup was read, write it to file one
             if (!SaveManager.triedRestoringFromFileTwo)
@@ -254,9 +258,8 @@ public static class SaveManager
 
     public static void SetFloat(string key, float value)
     {
-        // Stored as hundredths and truncated toward zero, e.g. 0.756 becomes 75 and reads back as
-        // 0.75.
-        SaveManager.SetInt(key, (int)((value * 100f))); //Set an int so there is no precision problems
+        // Stored as the nearest hundredth, e.g. 0.756 becomes 76 and reads back as 0.76.
+        SaveManager.SetInt(key, (int)Math.Round(value * 100f)); //Set an int so there is no precision problems
     }
 
     public static float GetFloat(string key)

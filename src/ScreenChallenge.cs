@@ -58,12 +58,10 @@ public class ScreenChallenge : MonoBehaviour
                     placementMatchContainer.SetActive(false);
                     practiceContainer.SetActive(false);
                 }
-                // Returning here also skips the hideContainer update at the end, leaving it in its
-                // previous state.
-                return;
+                break;
             } else if (!Levels.IsComplete(13) && i > 13)
             {
-                return;
+                break;
             }
             Level level = Levels.dict[i];
             LevelObject bi = Helpers.CreateInstance<LevelObject>("LevelObject", buttonsObject);

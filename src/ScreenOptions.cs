@@ -135,7 +135,7 @@ public class ScreenOptions : MonoBehaviour
     }
 
     /// <summary>
-    /// Ascending by width, then by height; equal pairs return 1 rather than 0.
+    /// Ascending by width, then by height; equal pairs return 0.
     /// </summary>
     private int SortByWidthThenHeight(Resolution object1, Resolution object2)
     {
@@ -151,7 +151,7 @@ public class ScreenOptions : MonoBehaviour
         {
             return -1;
         }
-        return 1;
+        return object1.height > object2.height ? 1 : 0;
     }
 
     /// <summary>

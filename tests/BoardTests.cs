@@ -97,6 +97,12 @@ public class BoardTests : Play
         Assert.Equal(ActorType.Orc, At(5, 5).type);
         Assert.False(At(4, 7).exhausted);
         Assert.Contains("Turns: 4", screen);
+        // An enemy that appeared in the player's turn waits, and the one it sorts before still acts.
+        StartLevel(1, "0_______", "________", "________", "________", "________", "________", "_o_____1", "_w____1_");
+        Board.SpawnActor(ActorType.Overlord, Board.grid[new RectPoint(7, 0)]);
+        Do("click 1 0", "click 1 0", "click 1 0");
+        Assert.IsType<Overlord>(At(7, 0));
+        Assert.Null(At(1, 0));
     }
 
     [Fact]

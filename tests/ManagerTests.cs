@@ -92,6 +92,9 @@ public class ManagerTests : Play
         string screen = Do("wait " + (Game.secondsRemaining + 2));
         Assert.Contains("0:00", screen);
         Assert.Contains("Well done!", screen);
+        var popup = PopupManager.Instance.mCurrentPopup;
+        Do("wait 2");
+        Assert.Same(popup, PopupManager.Instance.mCurrentPopup);
     }
 
     [Fact]

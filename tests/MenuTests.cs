@@ -82,8 +82,15 @@ public class MenuTests : Play
     {
         string s = Do("press Challenge");
         Assert.EndsWith("[Back]\n[1]", s);
+        Assert.False(MainMenu.Instance.screenChallenge.GetComponent<ScreenChallenge>().hideContainer.gameObject.activeSelf);
+        // From rank 3 practice and placement are open before level 1 is cleared.
+        SaveManager.SetInt("currentRank", 3);
+        Application.LoadLevel("mainmenu");
+        Host.Settle();
+        Assert.Contains("[Go]", Do("press Challenge"));
         Run("press 1" + Win1);
         s = Do("press Main Menu", "press Challenge");
+        Assert.True(MainMenu.Instance.screenChallenge.GetComponent<ScreenChallenge>().hideContainer.gameObject.activeSelf);
         Assert.EndsWith("[1]\ncleared\n" + string.Join("\n", Enumerable.Range(2, 12).Select(i => $"[{i}]")), s);
         SaveManager.SetBool("levelComplete13", true);
         Assert.EndsWith("[12]\n[13]\ncleared\n[14]", Do("press 2", "press Menu", "press Yes", "press Challenge"));
