@@ -29,7 +29,7 @@ public static class SaveManager
         {
             s = "backup_";
         }
-        return SaveManager.GetSavesPath() + string.Format("/{0}saveInts.sav", s);
+        return GetSavesPath() + string.Format("/{0}saveInts.sav", s);
     }
 
     public static string GetStringsPath(int fileNum)
@@ -39,7 +39,7 @@ public static class SaveManager
         {
             s = "backup_";
         }
-        return SaveManager.GetSavesPath() + string.Format("/{0}saveStrings.sav", s);
+        return GetSavesPath() + string.Format("/{0}saveStrings.sav", s);
     }
 
     /// <summary>
@@ -48,15 +48,15 @@ public static class SaveManager
     /// </summary>
     private static void SaveGame()
     {
-        Directory.CreateDirectory(SaveManager.GetSavesPath());
+        Directory.CreateDirectory(GetSavesPath());
 
-        SaveManager.WriteFile(0);
-        SaveManager.WriteFile(1); //Save to backup
+        WriteFile(0);
+        WriteFile(1); //Save to backup
     }
 
     private static bool WriteFile(int fileNum)
     {
-        return SaveManager.WriteFile(SaveManager.GetIntsPath(fileNum), SaveManager.GetStringsPath(fileNum));
+        return WriteFile(GetIntsPath(fileNum), GetStringsPath(fileNum));
     }
 
     /// <summary>
@@ -74,8 +74,8 @@ public static class SaveManager
         {
             // Delete first so that OpenWrite, which does not truncate, cannot leave stale bytes
             // past the new end of the file.
-            System.IO.File.Delete(intsPath); //delete to make sure we replace
-            intsFs = System.IO.File.OpenWrite(intsPath);
+            File.Delete(intsPath); //delete to make sure we replace
+            intsFs = File.OpenWrite(intsPath);
             intsBw = new BinaryWriter(intsFs);
             foreach (KeyValuePair<string, int> kvp in intValues)
             {
@@ -87,8 +87,8 @@ public static class SaveManager
             intsBw.Close();
             intsFs.Close();
 
-            System.IO.File.Delete(stringsPath); //delete to make sure we replace
-            stringsFs = System.IO.File.OpenWrite(stringsPath);
+            File.Delete(stringsPath); //delete to make sure we replace
+            stringsFs = File.OpenWrite(stringsPath);
             stringsBw = new BinaryWriter(stringsFs);
             foreach (KeyValuePair<string, string> kvp in stringValues)
             {
@@ -132,23 +132,23 @@ public static class SaveManager
     /// </summary>
     private static void LoadGame()
     {
-        Directory.CreateDirectory(SaveManager.GetSavesPath());
-        if (!System.IO.File.Exists(SaveManager.GetIntsPath(0)) && !System.IO.File.Exists(SaveManager.GetIntsPath(1)))
+        Directory.CreateDirectory(GetSavesPath());
+        if (!File.Exists(GetIntsPath(0)) && !File.Exists(GetIntsPath(1)))
         {
             return; //First launch: nothing saved yet, nothing to restore
         }
         //Read the normal file, then write it to the backup file so the backup stays valid
-        if (System.IO.File.Exists(SaveManager.GetIntsPath(0)) && System.IO.File.Exists(SaveManager.GetStringsPath(0)) && SaveManager.ReadFile(0))
+        if (File.Exists(GetIntsPath(0)) && File.Exists(GetStringsPath(0)) && ReadFile(0))
         {
             // Keeps the backup in step with the normal file after every successful read.
-            SaveManager.WriteFile(1);
-        } else if (System.IO.File.Exists(SaveManager.GetIntsPath(1)) && System.IO.File.Exists(SaveManager.GetStringsPath(1)) && SaveManager.ReadFile(1))
+            WriteFile(1);
+        } else if (File.Exists(GetIntsPath(1)) && File.Exists(GetStringsPath(1)) && ReadFile(1))
         {
             //Backup was read, write it to file one
-            if (!SaveManager.triedRestoringFromFileTwo)
+            if (!triedRestoringFromFileTwo)
             {
-                SaveManager.triedRestoringFromFileTwo = true;
-                if (SaveManager.WriteFile(0)) //Try to write to file zero (normal save file), but only once
+                triedRestoringFromFileTwo = true;
+                if (WriteFile(0)) //Try to write to file zero (normal save file), but only once
                 {
                     Singleton<PopupManager>.Instance.ShowPopupOneButton("Normal file could not be read, restored from backup.", null, true);
                 } else
@@ -164,7 +164,7 @@ public static class SaveManager
 
     private static bool ReadFile(int fileNum)
     {
-        return SaveManager.ReadFile(SaveManager.GetIntsPath(fileNum), SaveManager.GetStringsPath(fileNum));
+        return ReadFile(GetIntsPath(fileNum), GetStringsPath(fileNum));
     }
 
     /// <summary>
@@ -178,24 +178,24 @@ public static class SaveManager
         bool success = true;
         try
         {
-            Directory.CreateDirectory(SaveManager.GetSavesPath());
+            Directory.CreateDirectory(GetSavesPath());
 
             intValues.Clear();
             stringValues.Clear();
 
-            if (System.IO.File.Exists(intsPath))
+            if (File.Exists(intsPath))
             {
-                fs = System.IO.File.OpenRead(intsPath);
+                fs = File.OpenRead(intsPath);
                 br = new BinaryReader(fs);
                 
-                bool donewh = false;
-                while (!donewh)
+                bool done = false;
+                while (!done)
                 {
                     // PeekChar returning -1 marks end of stream; a truncated pair throws inside
                     // the loop and the whole read reports failure.
                     if (br.PeekChar() == -1)
                     {
-                        donewh = true;
+                        done = true;
                     } else
                     {
                         string k = br.ReadString();
@@ -211,17 +211,17 @@ public static class SaveManager
                 br.Close();
             }
 
-            if (System.IO.File.Exists(stringsPath))
+            if (File.Exists(stringsPath))
             {
-                fs = System.IO.File.OpenRead(stringsPath);
+                fs = File.OpenRead(stringsPath);
                 br = new BinaryReader(fs);
-                bool donewh = false;
+                bool done = false;
 
-                while (!donewh)
+                while (!done)
                 {
                     if (br.PeekChar() == -1)
                     {
-                        donewh = true;
+                        done = true;
                     } else
                     {
                         string k = br.ReadString();
@@ -259,13 +259,13 @@ public static class SaveManager
     public static void SetFloat(string key, float value)
     {
         // Stored as the nearest hundredth, e.g. 0.756 becomes 76 and reads back as 0.76.
-        SaveManager.SetInt(key, (int)Math.Round(value * 100f)); //Set an int so there is no precision problems
+        SetInt(key, (int)Math.Round(value * 100f)); //Set an int so there is no precision problems
     }
 
     public static float GetFloat(string key)
     {
         // A missing key gives -1 from GetInt, so GetFloat returns -0.01 rather than zero.
-        return (float) SaveManager.GetInt(key) / 100f; //Get as int, then divide back; 1 = 0.01
+        return GetInt(key) / 100f; //Get as int, then divide back; 1 = 0.01
     }
 
     public static void SetInt(string key, int value)
@@ -286,7 +286,7 @@ public static class SaveManager
 
     public static void SetBool(string key, bool value)
     {
-        PlayerPrefs.SetInt(key, (!value ? 0 : 1));
+        PlayerPrefs.SetInt(key, (value ? 1 : 0));
     }
 
     public static bool GetBool(string key)
