@@ -270,7 +270,7 @@ public class Board : Singleton<Board> {
 		// is delayed briefly so it shows after setup.
 		if(Game.Instance.playerUnitInventory.Count < GenerationValues.NewGamePlayerUnits()) {
 			SpawnActorAtUnoccupiedCell(ActorType.Barracks);
-			MonoExtensions.CallActionDelayed(Game.Instance, () => {
+			Game.Instance.CallActionDelayed(() => {
 				Game.Instance.ShowNextScrollText();
 			}, .1f);
 		}
@@ -411,9 +411,8 @@ public class Board : Singleton<Board> {
 		StoneShiftCell cell = null;
 		bool validLocation = false;
 		while(!validLocation) {
-			cell = grid[new RectPoint(Helpers.RandomIntFromRange(0, 8), Helpers.RandomIntFromRange(0, 8))];
-			validLocation = !cell.isOccupied;
-			validLocation = validLocation && !cell.hasTerrain;
+			cell = grid[new RectPoint(Helpers.RandomIntFromRange(0, width), Helpers.RandomIntFromRange(0, height))];
+			validLocation = !cell.isOccupied && !cell.hasTerrain;
 		}
 		return cell;
 	}
@@ -565,9 +564,7 @@ public class Board : Singleton<Board> {
 			return;
 		}
 
-		bool arrowButtonDown = false;
-
-		arrowButtonDown = ProcessSingleArrowKeys();
+		bool arrowButtonDown = ProcessSingleArrowKeys();
 
 		// Delays build only while an axis is held, and stop growing at SCROLL_DELAY.
 		if(xKeyboardDelay < SCROLL_DELAY && xAxisHeld) {

@@ -168,7 +168,7 @@ public class ScreenOptions : MonoBehaviour
         Resolution resolution = mAvailableResolutions[mResolutionIndex];
         // The resolution captured here is also the one the delayed check compares against.
         Screen.SetResolution(resolution.width, resolution.height, true);
-        MonoExtensions.CallActionDelayed(this, () =>
+        this.CallActionDelayed(() =>
         {
             if (Screen.width != resolution.width || Screen.height != resolution.height || mGoToFullscreen != Screen.fullScreen)
             {
@@ -176,7 +176,7 @@ public class ScreenOptions : MonoBehaviour
                 Screen.SetResolution(resolution.width, resolution.height, mGoToFullscreen);
                 SaveManager.SetInt("Screenmanager Resolution Height", resolution.height);
                 SaveManager.SetInt("Screenmanager Resolution Width", resolution.width);
-                SaveManager.SetInt("Screenmanager Is Fullscreen mode", (!mGoToFullscreen ? 0 : 1));
+                SaveManager.SetInt("Screenmanager Is Fullscreen mode", (mGoToFullscreen ? 1 : 0));
             }
         });
     }
