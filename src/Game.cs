@@ -272,18 +272,18 @@ public class Game : Singleton<Game>
 
 	private ActorType GetRandomOffensiveActorType ()
 	{
-		List<ActorType> sudoList = new List<ActorType> ();
+		List<ActorType> offensiveTypes = new List<ActorType> ();
 		if (darkWorld) {
-			sudoList.Add (ActorType.Barbarian);
-			sudoList.Add (ActorType.Weaver);
+			offensiveTypes.Add (ActorType.Barbarian);
+			offensiveTypes.Add (ActorType.Weaver);
 		} else {
-			sudoList.Add (ActorType.Warrior);
-			sudoList.Add (ActorType.Cavalry);
+			offensiveTypes.Add (ActorType.Warrior);
+			offensiveTypes.Add (ActorType.Cavalry);
 		}
 
-		sudoList.Shuffle ();
+		offensiveTypes.Shuffle ();
 
-		return sudoList.First ();
+		return offensiveTypes.First ();
 
 	}
 
@@ -833,7 +833,7 @@ public class Game : Singleton<Game>
 		enemyTurn = DOTween.Sequence ();
 		// Archers and Beholders fire before any enemy moves, because their callbacks are appended
 		// to the sequence ahead of the move callbacks.
-		preMoveActors = Singleton <Board>.Instance.units.FindAll (x => x.isEnemy && !x.firstTurn && (x is Archer || x is Beholder)).ToList ();
+		preMoveActors = Singleton <Board>.Instance.units.FindAll (x => x.isEnemy && !x.firstTurn && (x is Archer || x is Beholder));
 		foreach (Actor actor in preMoveActors) {
 			PreMoveAction (actor);
 		}
@@ -853,7 +853,7 @@ public class Game : Singleton<Game>
 				enemyTurn.AppendInterval (0.3f);
 			}
 		}
-		enemiesToMove = Singleton <Board>.Instance.units.FindAll (x => x.isEnemy && !x.firstTurn).ToList ();
+		enemiesToMove = Singleton <Board>.Instance.units.FindAll (x => x.isEnemy && !x.firstTurn);
 		// This sorts by descending ActorType value, so higher types act first. For example, types
 		// 5, 2 and 7 move in the order 7, 5, 2.
 		enemiesToMove.Sort ((x, y) => { return (int)y.type - (int)x.type; });

@@ -64,15 +64,15 @@ public class ScreenChallenge : MonoBehaviour
                 break;
             }
             Level level = Levels.dict[i];
-            LevelObject bi = Helpers.CreateInstance<LevelObject>("LevelObject", buttonsObject);
-            bi.levelNum = i;
-            bi.levelNumTextMesh.text = i.ToString();
-            bi.transform.localPosition = new Vector3(xPos, yPos, 0f);
-            bi.loadingScreen = loadingScreen;
+            LevelObject levelObject = Helpers.CreateInstance<LevelObject>("LevelObject", buttonsObject);
+            levelObject.levelNum = i;
+            levelObject.levelNumTextMesh.text = i.ToString();
+            levelObject.transform.localPosition = new Vector3(xPos, yPos, 0f);
+            levelObject.loadingScreen = loadingScreen;
             if (level.darkWorld) {
-                bi.SetDarkWorld();
+                levelObject.SetDarkWorld();
             }
-            bi.checkMark.gameObject.SetActive(Levels.IsComplete(i));
+            levelObject.checkMark.gameObject.SetActive(Levels.IsComplete(i));
             xPos += 70f;
             // Wraps to a new row once x passes 880, after 13 buttons at 70 spacing (0 to 840 fit,
             // 910 wraps).
